@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PelmeZo.CustomButton), typeof(PelmeZo.Droid.ButtonFontRenderer))]
 namespace PelmeZo.Droid
 {
     using Android.Graphics;

@@ -1,9 +1,7 @@
 using Android.Content;
 using Android.Graphics;
-using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Java.Lang;
 using PelmeZo;
 using PelmeZo.Droid;
 using Xamarin.Forms;

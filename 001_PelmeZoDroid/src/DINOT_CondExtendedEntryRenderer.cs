@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(PelmeZo.DINOT_CondExtendedEntry), typeof(PelmeZo.Droid.DINOT_CondExtendedEntryRenderer))]
 namespace PelmeZo.Droid
 {
     using Android.Graphics;

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.Dependency(typeof(PelmeZo.Droid.DataSave))]
 namespace PelmeZo.Droid
 {
     using System;

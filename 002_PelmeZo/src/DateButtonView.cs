@@ -63,12 +63,12 @@ namespace PelmeZo
 
 			// The order of children matters: the shadow and border sit below the button and the
 			// picker, and the original first child at index 0 is dropped.
-			children.Insert (1, overlayShadowView);
-			children.Insert (2, paddingLayout);
+			Children.Insert (1, overlayShadowView);
+			Children.Insert (2, paddingLayout);
 
-			children.RemoveAt (0);
-			children.Add (button);
-			children.Add (datePicker);
+			Children.RemoveAt (0);
+			Children.Add (button);
+			Children.Add (datePicker);
 		}
 
 		/// <summary>

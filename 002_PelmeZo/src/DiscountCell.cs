@@ -5,17 +5,14 @@ using Acr.UserDialogs;
 using Newtonsoft.Json;
 
 using XLabs.Ioc;
-using XLabs.Platform.Services.Geolocation;
 
 using ZXing;
 using ZXing.Common;
 using ZXing.Mobile;
 
-using XLabs.Forms.Services;
 using XLabs.Forms.Controls;
 
 using XLabs.Ioc;
-using XLabs.Platform.Services.Geolocation;
 
 using Acr.UserDialogs;
 using Xamarin.Forms;

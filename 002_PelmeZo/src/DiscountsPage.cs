@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Net.Http;
 using Newtonsoft.Json;
 using System.ComponentModel;
-using XLabs.Enums;
 using XLabs;
 
 namespace PelmeZo

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using PelmeZo.Droid;
+using Xunit;
+
+namespace PelmeZo.Tests
+{
+	/// <summary>The rules and error paths that the jobs rest on.</summary>
+	public class RuleTests
+	{
+		[Fact]
+		public void FieldErrorsAreListedWithTheirPolishNames()
+		{
+			using var session = new Session();
+			session.Account("Jan", "jan@x.pl", "haslo");
+			session.Start();
+			session.Tap("ZAŁÓŻ KONTO");
+			session.Send("toggle " + session.Item("switch: off"));
+			session.Type("(IMIĘ)", "jan");
+			session.Type("(NAZWISKO)", "nowy");
+			session.Type("(EMAIL)", "JAN@x.pl");
+			session.Type("(TELEFON)", "1");
+			session.Tap("DATA URODZENIA");
+			session.Send("date " + session.Item("date picker open") + " 01.01.2000");
+			session.Type("(HASŁO)", "a");
+			session.Type("(POWTÓRZ HASŁO)", "a");
+			Assert.Contains("alert: Błąd: email: Konto z tym adresem już istnieje. [ok]", session.Tap("ZAŁÓŻ KONTO"));
+		}
+
+		[Fact]
+		public void AKeyWithNoTextForTheEndpointGivesTheUnknownError()
+		{
+			using var session = new Session();
+			session.Account("Jan", "jan@x.pl", "haslo");
+			session.Start();
+			session.LogIn("jan@x.pl", "haslo");
+			DiscountContent content = null;
+			var screen = Stubs.Phone.Run(async () => content = await API.Instance.DiscountContent(new FormUrlEncodedContent(new[] { new KeyValuePair<string, string>("edition", "0") })));
+			Assert.Null(content);
+			Assert.Contains("alert: Błąd: Wystąpił nieznany błąd.", screen);
+		}
+
+		[Fact]
+		public void DataSaveFallsBackWhenNothingIsSaved()
+		{
+			using var session = new Session();
+			var save = new DataSave();
+			Assert.Equal(0, save.GetLoginStatus());
+			Assert.Equal(0, save.GetWaitingForRegistartionCode());
+			Assert.Equal("0", save.GetSessionKey());
+		}
+
+		[Fact]
+		public void RegisterFormRefusesDifferingPasswordsAndAMissingBirthDate()
+		{
+			using var session = new Session();
+			session.Start();
+			session.Tap("ZAŁÓŻ KONTO");
+			session.Send("toggle " + session.Item("switch: off"));
+			session.Type("(IMIĘ)", "jan");
+			session.Type("(NAZWISKO)", "nowy");
+			session.Type("(EMAIL)", "jan@x.pl");
+			session.Type("(TELEFON)", "1");
+			session.Type("(HASŁO)", "a");
+			session.Type("(POWTÓRZ HASŁO)", "b");
+			var screen = session.Tap("ZAŁÓŻ KONTO");
+			Assert.Contains("hasła nie są jednakowe", screen);
+			Assert.Contains("pole data urodzenia jest wymagane!", screen);
+			Assert.DoesNotContain("pole imię", screen);
+		}
+	}
+}
