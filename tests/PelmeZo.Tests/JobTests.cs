@@ -44,19 +44,8 @@ namespace PelmeZo.Tests
 			Assert.Contains("alert: Błąd: Musisz zaakceptować regulamin.", session.Tap("ZAŁÓŻ KONTO"));
 			session.Send("ok", "toggle " + session.Item("switch: off"));
 			Assert.Contains("pole imię jest wymagane!", session.Tap("ZAŁÓŻ KONTO"));
-			session.Send("ok");
-			session.Type("(IMIĘ)", "anna");
-			session.Type("(NAZWISKO)", "nowak");
-			session.Type("(EMAIL)", "Anna@X.pl");
-			session.Type("(TELEFON)", "600100200");
-			session.Tap("DATA URODZENIA");
-			Assert.Contains("date picker open", session.Screen);
-			session.Send("date " + session.Item("date picker open") + " 05.03.1990");
-			Assert.Contains("05.03.1990", session.Screen);
-			session.Type("(HASŁO)", "tajne");
-			session.Type("(POWTÓRZ HASŁO)", "tajne");
-			var screen = session.Tap("ZAŁÓŻ KONTO");
-			Assert.Contains("AKTYWACJA KONTA", screen);
+			session.Send("ok", "back");
+			Assert.Contains("AKTYWACJA KONTA", session.Register("Anna@X.pl", "tajne", "tajne", "05.03.1990"));
 			Assert.Matches("^[0-9]{4}$", session.Code("anna@x.pl"));
 		}
 

@@ -14,17 +14,7 @@ namespace PelmeZo.Tests
 			using var session = new Session();
 			session.Account("Jan", "jan@x.pl", "haslo");
 			session.Start();
-			session.Tap("ZAŁÓŻ KONTO");
-			session.Send("toggle " + session.Item("switch: off"));
-			session.Type("(IMIĘ)", "jan");
-			session.Type("(NAZWISKO)", "nowy");
-			session.Type("(EMAIL)", "JAN@x.pl");
-			session.Type("(TELEFON)", "1");
-			session.Tap("DATA URODZENIA");
-			session.Send("date " + session.Item("date picker open") + " 01.01.2000");
-			session.Type("(HASŁO)", "a");
-			session.Type("(POWTÓRZ HASŁO)", "a");
-			Assert.Contains("alert: Błąd: email: Konto z tym adresem już istnieje. [ok]", session.Tap("ZAŁÓŻ KONTO"));
+			Assert.Contains("alert: Błąd: email: Konto z tym adresem już istnieje. [ok]", session.Register("JAN@x.pl", "a", "a", "01.01.2000"));
 		}
 
 		[Fact]
@@ -55,15 +45,7 @@ namespace PelmeZo.Tests
 		{
 			using var session = new Session();
 			session.Start();
-			session.Tap("ZAŁÓŻ KONTO");
-			session.Send("toggle " + session.Item("switch: off"));
-			session.Type("(IMIĘ)", "jan");
-			session.Type("(NAZWISKO)", "nowy");
-			session.Type("(EMAIL)", "jan@x.pl");
-			session.Type("(TELEFON)", "1");
-			session.Type("(HASŁO)", "a");
-			session.Type("(POWTÓRZ HASŁO)", "b");
-			var screen = session.Tap("ZAŁÓŻ KONTO");
+			var screen = session.Register("jan@x.pl", "a", "b", null);
 			Assert.Contains("hasła nie są jednakowe", screen);
 			Assert.Contains("pole data urodzenia jest wymagane!", screen);
 			Assert.DoesNotContain("pole imię", screen);

@@ -108,6 +108,25 @@ namespace PelmeZo.Tests
 			return Tap("ZALOGUJ SIĘ");
 		}
 
+		/// <summary>Fills the register page with the terms accepted and sends it; a null date is left unpicked.</summary>
+		public string Register(string email, string password, string retype, string date)
+		{
+			Tap("ZAŁÓŻ KONTO");
+			Send("toggle " + Item("switch: off"));
+			Type("(IMIĘ)", "anna");
+			Type("(NAZWISKO)", "nowak");
+			Type("(EMAIL)", email);
+			Type("(TELEFON)", "600100200");
+			if (date != null)
+			{
+				Tap("DATA URODZENIA");
+				Send("date " + Item("date picker open") + " " + date);
+			}
+			Type("(HASŁO)", password);
+			Type("(POWTÓRZ HASŁO)", retype);
+			return Tap("ZAŁÓŻ KONTO");
+		}
+
 		public void Dispose()
 		{
 			Phone.Stop();
