@@ -6,7 +6,6 @@ namespace Acr.UserDialogs
 {
 	public enum InputType
 	{
-		Default,
 		Email,
 	}
 
@@ -19,13 +18,11 @@ namespace Acr.UserDialogs
 
 	public class PromptResult
 	{
-		public PromptResult(bool ok, string text)
+		public PromptResult(string text)
 		{
-			Ok = ok;
 			Text = text;
 		}
 
-		public bool Ok { get; }
 		public string Text { get; }
 	}
 
@@ -50,7 +47,7 @@ namespace Acr.UserDialogs
 			{
 				if (answer == null && !config.IsCancellable)
 					return false;
-				result.SetResult(new PromptResult(answer != null, answer));
+				result.SetResult(new PromptResult(answer));
 				return true;
 			});
 			return result.Task;

@@ -70,9 +70,6 @@ public class PelmeZoServer
 	readonly Dictionary<(int, int), string> prizeCodes = new Dictionary<(int, int), string>();
 	readonly TextWriter mail;
 
-	/// <summary>The time the server takes as now; editions are counted from its start.</summary>
-	public Func<DateTime> Now = () => DateTime.UtcNow;
-
 	/// <summary>E-mails are written to mail.</summary>
 	public PelmeZoServer(TextWriter mail)
 	{
@@ -265,7 +262,7 @@ public class PelmeZoServer
 		if (!user.Active)
 			return Detail("INACTIVE");
 		var key = NewKey();
-		var change = new PasswordChange { User = user, Password = Field(form, "password"), Code = RandomNumberGenerator.GetInt32(10000).ToString("0000"), Sent = Now() };
+		var change = new PasswordChange { User = user, Password = Field(form, "password"), Code = RandomNumberGenerator.GetInt32(10000).ToString("0000"), Sent = DateTime.UtcNow };
 		passwordChanges[key] = change;
 		Mail(user.Email, change.Code);
 		return Results.Json(new { session_key = key });
@@ -279,7 +276,7 @@ public class PelmeZoServer
 			return Results.StatusCode(StatusCodes.Status403Forbidden);
 		if (change.Code != Field(form, "code"))
 			return Detail("INVALID");
-		if (Now() - change.Sent > CodeLifetime)
+		if (DateTime.UtcNow - change.Sent > CodeLifetime)
 			return Detail("EXPIRED");
 		change.User.Password = change.Password;
 		passwordChanges.Remove(form["session-key"]);
@@ -293,7 +290,7 @@ public class PelmeZoServer
 			return Detail("NOT FOUND");
 		if (scans.ContainsKey(code))
 			return Detail("REDEEMED");
-		scans[code] = new Scan { User = user, Points = points, At = Now() };
+		scans[code] = new Scan { User = user, Points = points, At = DateTime.UtcNow };
 		return Results.Json(new { points });
 	}
 
@@ -352,7 +349,7 @@ public class PelmeZoServer
 			{
 				start = Start(e).ToString("yyyy-MM-dd"),
 				end = End(e).ToString("yyyy-MM-dd"),
-				is_active = Now() >= Start(e) && Now() < End(e),
+				is_active = DateTime.UtcNow >= Start(e) && DateTime.UtcNow < End(e),
 			}),
 			ranking = standings.Take(10).Select((u, i) => new
 			{
