@@ -31,7 +31,7 @@ namespace Stubs
 		static readonly List<Dialog> dialogs = new List<Dialog>();
 		static readonly List<string> notices = new List<string>();
 		static readonly List<object> items = new List<object>();
-		static ConditionalWeakTable<View, IVisualElementRenderer> renderers = new ConditionalWeakTable<View, IVisualElementRenderer>();
+		static readonly ConditionalWeakTable<View, IVisualElementRenderer> renderers = new ConditionalWeakTable<View, IVisualElementRenderer>();
 		static readonly ConditionalWeakTable<VisualElement, object> hooked = new ConditionalWeakTable<VisualElement, object>();
 		static Application app;
 		static Page shown;
@@ -48,7 +48,6 @@ namespace Stubs
 			Hide();
 			app = application;
 			Closed = false;
-			renderers = new ConditionalWeakTable<View, IVisualElementRenderer>();
 			MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, OnAlert);
 		}
 

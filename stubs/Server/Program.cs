@@ -78,34 +78,33 @@ public class PelmeZoServer
 
 	public WebApplication Build(string[] args)
 	{
-		var server = this;
 		var builder = WebApplication.CreateBuilder(args);
 		builder.Logging.ClearProviders();
 		var app = builder.Build();
 		var api = app.MapGroup("/api/v1");
-		api.MapGet("/legal", () => Results.Json(server.data.legal));
-		api.MapPost("/user/register", server.Do(server.Register));
-		api.MapPost("/user/activate", server.Do(server.Activate));
-		api.MapPost("/user/resend_activation", server.Do(server.ResendActivation));
-		api.MapPost("/user", server.Do(server.Login));
-		api.MapPost("/user/logout", server.Do(server.WithUser((user, form) =>
+		api.MapGet("/legal", () => Results.Json(data.legal));
+		api.MapPost("/user/register", Do(Register));
+		api.MapPost("/user/activate", Do(Activate));
+		api.MapPost("/user/resend_activation", Do(ResendActivation));
+		api.MapPost("/user", Do(Login));
+		api.MapPost("/user/logout", Do(WithUser((user, form) =>
 		{
-			foreach (var key in server.sessions.Where(s => s.Value == user).Select(s => s.Key).ToList())
-				server.sessions.Remove(key);
+			foreach (var key in sessions.Where(s => s.Value == user).Select(s => s.Key).ToList())
+				sessions.Remove(key);
 			return Results.Json(new { });
 		})));
-		api.MapPost("/user/password", server.Do(server.ChangePassword));
-		api.MapPost("/user/password/confirm", server.Do(server.ConfirmPassword));
-		api.MapGet("/user/points", server.Do(server.WithUser((user, form) => Results.Json(new { points = server.PointsOf(user, -1) }))));
-		api.MapPost("/code", server.Do(server.WithUser(server.RedeemCode)));
-		api.MapGet("/ranking", server.Do(server.WithUser(server.Ranking)));
+		api.MapPost("/user/password", Do(ChangePassword));
+		api.MapPost("/user/password/confirm", Do(ConfirmPassword));
+		api.MapGet("/user/points", Do(WithUser((user, form) => Results.Json(new { points = PointsOf(user, -1) }))));
+		api.MapPost("/code", Do(WithUser(RedeemCode)));
+		api.MapGet("/ranking", Do(WithUser(Ranking)));
 		api.MapGet("/discounts", () => Results.Json(Enumerable.Range(0, 4).Select(e => new
 		{
-			start = server.Start(e).ToString("yyyy-MM-dd"),
-			end = server.End(e).ToString("yyyy-MM-dd"),
-			discounts = server.data.editions[e],
+			start = Start(e).ToString("yyyy-MM-dd"),
+			end = End(e).ToString("yyyy-MM-dd"),
+			discounts = data.editions[e],
 		})));
-		api.MapPost("/discounts/redeem", server.Do(server.WithUser(server.RedeemPrize)));
+		api.MapPost("/discounts/redeem", Do(WithUser(RedeemPrize)));
 		return app;
 	}
 
@@ -262,7 +261,7 @@ public class PelmeZoServer
 		if (!user.Active)
 			return Detail("INACTIVE");
 		var key = NewKey();
-		var change = new PasswordChange { User = user, Password = Field(form, "password"), Code = RandomNumberGenerator.GetInt32(10000).ToString("0000"), Sent = DateTime.UtcNow };
+		var change = new PasswordChange { User = user, Password = Field(form, "password"), Code = NewCode(), Sent = DateTime.UtcNow };
 		passwordChanges[key] = change;
 		Mail(user.Email, change.Code);
 		return Results.Json(new { session_key = key });
