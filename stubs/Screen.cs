@@ -180,14 +180,27 @@ namespace Stubs
 					{
 						var cell = (ViewCell)list.ItemTemplate.CreateContent();
 						cell.BindingContext = row;
-						var labels = ((IElementController)cell.View).Descendants().OfType<Label>()
-							.Where(l => l.IsVisible && !string.IsNullOrWhiteSpace(l.Text)).Select(l => l.Text.Trim());
-						Item(new KeyValuePair<ListView, object>(list, row), "row: " + string.Join(" ", labels), null);
+						Item(new KeyValuePair<ListView, object>(list, row), "row: " + string.Join(" ", Shown(cell.View)), null);
 					}
 					return;
 			}
 			foreach (var child in ((IElementController)element).LogicalChildren.ToList())
 				Walk(child);
+		}
+
+		/// <summary>The texts of a row's visible labels and the names of its visible images, in the cell's order.</summary>
+		static IEnumerable<string> Shown(Element element)
+		{
+			if (element is VisualElement visual && !visual.IsVisible)
+				return new string[0];
+			switch (element)
+			{
+				case Label label:
+					return string.IsNullOrWhiteSpace(label.Text) ? new string[0] : new[] { label.Text.Trim() };
+				case Image image:
+					return new[] { Describe(image.Source) };
+			}
+			return ((IElementController)element).LogicalChildren.SelectMany(Shown);
 		}
 
 		/// <summary>Creates the view's renderer once and gives back the font file its native control got.</summary>

@@ -136,11 +136,14 @@ namespace PelmeZo.Tests
 			using var session = new Session();
 			session.Scan(session.Account("Jan", "jan@x.pl", "haslo"), "PARAGON100-01");
 			session.Scan(session.Account("Ewa", "ewa@x.pl", "haslo"), "PARAGON500-01");
+			session.Scan(session.Account("Ola", "ola@x.pl", "haslo"), "PARAGON300-01");
+			session.Scan(session.Account("Ala", "ala@x.pl", "haslo"), "CHALLENGE-01");
 			session.Start();
 			session.LogIn("jan@x.pl", "haslo");
 			var screen = session.Tap("SPRAWDŹ RANKING");
-			Assert.Contains("row: 1. EWA TEST 500 pkt.", screen);
-			Assert.Contains("row: 2. JAN TEST 100 pkt.", screen);
+			Assert.Contains("row: award_mark 1. EWA TEST 500 pkt.", screen);
+			Assert.Contains("row: award_mark 3. JAN TEST 100 pkt.", screen);
+			Assert.Contains("row: 4. ALA TEST 10 pkt.", screen);
 			var prize = session.Tap("WYGRAŁEŚ NAGRODĘ!");
 			Assert.Contains("BIDON", prize);
 			Assert.Matches(@"\[1\] entry: \w\n\[2\] entry: \w\n\[3\] entry: \w\n\[4\] entry: \w", prize);
