@@ -80,7 +80,7 @@ namespace PelmeZo
 
 					// The error body is expected to be a JSON object. An empty or non-JSON body
 					// makes content null or throws. A null content then fails in handleStatusCode
-					// unless the status is 403.
+					// when the status is 400.
 					String result = response.Content.ReadAsStringAsync().Result;
 
 					var content = JsonConvert.DeserializeObject<IDictionary<string, object>>(result);
@@ -788,10 +788,9 @@ namespace PelmeZo
 				MessagingCenter.Send(this, endpoint == "code" ? "SCAN_ERROR" : "INPUT_ERROR", message);
 				break;
 			default:
-				// Unlike the 400 branch, this one does not check for "detail". A body without that
-				// key, or a null body, throws here. The throw happens inside the caller's try, so
-				// the caller's catch then sends GENERIC_ERROR with the exception text instead.
-				MessagingCenter.Send(this, "GENERIC_ERROR", this.parseErrorMessage(endpoint, result["detail"].ToString()));
+				// A body without a "detail" key, or a null body, gives the generic "unknown error"
+				// text.
+				MessagingCenter.Send(this, "GENERIC_ERROR", this.parseErrorMessage(endpoint, result != null && result.ContainsKey("detail") ? result["detail"].ToString() : string.Empty));
 				break;
 			}
 			

@@ -252,7 +252,7 @@ namespace PelmeZo
                 {
                     AbsoluteLayout layout = Content as AbsoluteLayout;
 
-                    layout.Children.Remove(arrow);
+                    layout.Children.Remove(arrow.Parent as View);
                     arrow = null;
                 }
                 arrow = new Image
@@ -278,8 +278,8 @@ namespace PelmeZo
 
 				AbsoluteLayout layout2 = Content as AbsoluteLayout;
 
-				// The arrow's wrapper is added on every call, while only the image itself is
-				// removed.
+				// The arrow's wrapper is added on every call, and removed with the arrow on the
+				// next one.
 				layout2.Children.Add(view);
 			}
 		}

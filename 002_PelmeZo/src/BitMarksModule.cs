@@ -75,7 +75,7 @@ namespace PelmeZo
 
 		/// <summary>
 		/// Empty or null text both give null; anything else is returned lower-cased, so "ABC" typed
-		/// shows as "ABC" but reads as "abc".
+		/// shows as "ABC" but reads as "abc". A password is returned as typed.
 		/// </summary>
 		public string value
 		{
@@ -85,7 +85,7 @@ namespace PelmeZo
 				else if (entry.Text.Length == 0)
 					return null;
 				else
-					return entry.Text.ToLower ();
+					return isPassword ? entry.Text : entry.Text.ToLower ();
 			}
 		}
 
@@ -109,11 +109,12 @@ namespace PelmeZo
 		}
 
 		/// <summary>
-		/// The assigned value is ignored: setting false still switches to the email keyboard.
+		/// Setting false leaves the keyboard unchanged rather than restoring the default.
 		/// </summary>
 		public bool isEmail{
 			set{
-				entry.Keyboard = Keyboard.Email;
+				if(value)
+					entry.Keyboard = Keyboard.Email;
 			}
 		}
 	}
@@ -396,9 +397,8 @@ namespace PelmeZo
 				Spacing = 0
 			};
 
-			// Fixed at four highlight boxes, so items with more than four entries fails in the
-			// loop below.
-			blackBoxes = new BoxView[4];
+			// One highlight box for each item.
+			blackBoxes = new BoxView[items.Length];
 
 			int num = 0;
 
@@ -427,8 +427,7 @@ namespace PelmeZo
 						// items with the same text in any case both get selected.
 						if(btn.Text.CompareTo(items[i].ToUpper()) == 0){
 							blackBoxes[i].FadeTo(1,250,null);
-							// Throws if nothing is subscribed to ValueChanged.
-							ValueChanged.Invoke(this,i);
+							ValueChanged?.Invoke(this,i);
 						}
 						else
 							blackBoxes[i].FadeTo(0,100,null);
@@ -479,7 +478,7 @@ namespace PelmeZo
 			for (int i = 0; i < items.Length; i++) {
 				if(num == i){
 					blackBoxes[i].FadeTo(1,250,null);
-					ValueChanged.Invoke(this,i);
+					ValueChanged?.Invoke(this,i);
 				}
 				else
 					blackBoxes[i].FadeTo(0,100,null);

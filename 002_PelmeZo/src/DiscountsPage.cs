@@ -29,7 +29,10 @@ namespace PelmeZo
 			carusel.IsVisible = false;
 			carusel.ValueChanged += (sender, e) => {
 				// Index e comes from the carousel; discountItem must hold at least as many entries
-				// as carousel labels, or this indexing throws.
+				// as carousel labels, or this indexing throws. Before the rewards have loaded
+				// there is nothing to show.
+				if(discountItem == null)
+					return;
 				current = discountItem[e];
 				currentPageIndex = e;
 				List<DiscountItemModel> list = new List<DiscountItemModel>();
@@ -108,7 +111,7 @@ namespace PelmeZo
 			listView.IsVisible = false;
 
 			// A null result leaves discountItem unchanged, yet the carousel is still shown and a
-			// month selected below.
+			// month selected below; with no rewards loaded yet the list then stays empty.
 			List<DiscountItem> list = await API.Instance.Discounts();
 
 			if(list != null)

@@ -59,11 +59,12 @@ namespace PelmeZo
 			var formData = new List<KeyValuePair<string, string>>();
 			formData.Add(new KeyValuePair<string, string>("code", codeEntry.value));
 
-			// The result is ignored: the page returns to the start screen whether or not the
-			// server accepted the code.
+			// The page returns to the start screen only once the server accepted the code; a
+			// refused code is reported and can be retyped here.
 			bool result = await API.Instance.PasswordActivation(new FormUrlEncodedContent(formData), tSessionKey);
 
-			await Navigation.PopToRootAsync();
+			if (result)
+				await Navigation.PopToRootAsync();
 
 			isLoading=false;
 		}

@@ -26,6 +26,10 @@ namespace PelmeZo
 		/// successfully.
 		/// </summary>
 		int currentRankIndex;
+		/// <summary>
+		/// The edition asked for last; a reply for another edition arriving after it is dropped.
+		/// </summary>
+		int requestedRankIndex;
 		ListView listView;
 		CaruselMenuView carusel;
 		InfoLabelMedium info;
@@ -92,7 +96,10 @@ namespace PelmeZo
 		/// </summary>
 		async void sendRequest(int edition) {
 			isLoading = true;		
+			requestedRankIndex = edition;
 			var rankItem = await API.Instance.Rank (edition);
+			if (edition != requestedRankIndex)
+				return;
 			if (rankItem != null) {
 				currentRankIndex = edition;
 				this.rankItem = rankItem;
@@ -155,8 +162,8 @@ namespace PelmeZo
 	}
 
 	/// <summary>
-	/// A ranking row. Cells can be reused, and each binding change inserts another child at index
-	/// 0.
+	/// A ranking row. Cells can be reused, and each binding change replaces the child it inserted
+	/// at index 0.
 	/// </summary>
 	public class RankCell : ViewCell
 	{
@@ -164,6 +171,7 @@ namespace PelmeZo
 		TitleExtendedLabel placeNoLabel;
 		XLabs.Forms.Controls.ExtendedLabel winnerLabel;
 		StackLayout horizontalLayout;
+		View mark;
 
 		public RankCell() {
 			var v = new StackLayout() { 
@@ -234,6 +242,8 @@ namespace PelmeZo
 				placeNoLabel.Text = "-";
 			}
 
+			if (mark != null)
+				horizontalLayout.Children.Remove (mark);
 			if (winnerLabel.Text == null) {
 				return;
 			}
@@ -246,10 +256,10 @@ namespace PelmeZo
 					VerticalOptions = LayoutOptions.Center
 				};
 			 	
-				horizontalLayout.Children.Insert (0, winnerImage);
+				horizontalLayout.Children.Insert (0, mark = winnerImage);
 			} else {				
 				// The spacer keeps rows without the award mark aligned with winner rows.
-				horizontalLayout.Children.Insert (0, new StackLayout{ WidthRequest = 22 });
+				horizontalLayout.Children.Insert (0, mark = new StackLayout{ WidthRequest = 22 });
 			}
 		}
 

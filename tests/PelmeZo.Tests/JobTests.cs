@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -72,11 +70,11 @@ namespace PelmeZo.Tests
 		public void LogInRefusesAWrongPasswordAndOpensHomeWithThePoints()
 		{
 			using var session = new Session();
-			session.Scan(session.Account("Jan", "jan@x.pl", "haslo"), "PARAGON300-01");
+			session.Scan(session.Account("Jan", "jan@x.pl", "Haslo"), "PARAGON300-01");
 			session.Start();
-			Assert.Contains("alert: Błąd: Ups… Błędny e-mail lub hasło.", session.LogIn("jan@x.pl", "zle"));
+			Assert.Contains("alert: Błąd: Ups… Błędny e-mail lub hasło.", session.LogIn("jan@x.pl", "haslo"));
 			session.Send("ok");
-			session.Type("••", "haslo");
+			session.Type("••", "Haslo");
 			var screen = session.Tap("ZALOGUJ SIĘ");
 			Assert.Contains("== Home ==", screen);
 			Assert.Contains("300 pkt", screen);
@@ -94,7 +92,11 @@ namespace PelmeZo.Tests
 			session.Type("(HASŁO)", "nowe");
 			session.Type("(POWTÓRZ HASŁO)", "nowe");
 			Assert.Contains("ZMIANA HASŁA", session.Tap("POTWIERDŹ"));
-			session.Send("type " + session.Item("entry: _") + " " + session.Code("ewa@x.pl"));
+			var code = session.Code("ewa@x.pl");
+			session.Send("type " + session.Item("entry: _") + " " + ((int.Parse(code) + 1) % 10000).ToString("D4"));
+			Assert.Contains("alert: Błąd: Błędny kod.", session.Tap("POTWIERDŹ"));
+			Assert.Contains("ZMIANA HASŁA", session.Send("ok"));
+			session.Send("type 1 " + code);
 			Assert.Contains("== Start ==", session.Tap("POTWIERDŹ"));
 			Assert.Contains("== Home ==", session.LogIn("ewa@x.pl", "nowe"));
 		}
@@ -159,6 +161,14 @@ namespace PelmeZo.Tests
 			session.Account("Jan", "jan@x.pl", "haslo");
 			session.Start();
 			session.LogIn("jan@x.pl", "haslo");
+			API.base_url = Session.UnreachableUrl();
+			var offline = session.Tap("PRZEJRZYJ NAGRODY");
+			Assert.Contains("-- alert: Error: Check your internet connection. [ok]", offline);
+			Assert.DoesNotContain("app error", offline);
+			session.Send("ok");
+			Assert.DoesNotContain("app error", session.Tap("ZBIORCZY"));
+			API.base_url = session.Url;
+			session.Send("back");
 			Assert.Contains("row: 1 msc Karnet miesięczny", session.Tap("PRZEJRZYJ NAGRODY"));
 			Assert.Contains("row: 1 msc Zegarek sportowy", session.Tap("ZBIORCZY"));
 			var screen = session.Tap("Zegarek sportowy");
@@ -211,10 +221,7 @@ namespace PelmeZo.Tests
 		public void AnUnreachableServerIsReportedAndTheStartPageStaysUsable()
 		{
 			using var session = new Session();
-			var unused = new TcpListener(IPAddress.Loopback, 0);
-			unused.Start();
-			API.base_url = "http://" + unused.LocalEndpoint + "/api/v1/";
-			unused.Stop();
+			API.base_url = Session.UnreachableUrl();
 			var screen = session.Start();
 			Assert.Contains("-- alert: Error: Check your internet connection. [ok]", screen);
 			session.Send("ok");

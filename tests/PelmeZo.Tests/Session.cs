@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
@@ -35,6 +37,15 @@ namespace PelmeZo.Tests
 		}
 
 		public string Url { get; }
+
+		/// <summary>An API address on a loopback port that nothing listens on.</summary>
+		public static string UnreachableUrl()
+		{
+			var unused = new TcpListener(IPAddress.Loopback, 0);
+			unused.Start();
+			unused.Stop();
+			return "http://" + unused.LocalEndpoint + "/api/v1/";
+		}
 
 		public string Start()
 		{
