@@ -2,7 +2,6 @@
 namespace PelmeZo.Droid
 {
     using Android.Graphics;
-    using Android.Widget;
     using Xamarin.Forms.Platform.Android;
 
     /// <summary>
@@ -21,7 +20,7 @@ namespace PelmeZo.Droid
             base.OnElementChanged(e);
 
             // Get native control
-            var button = (Button)Control;
+            var button = Control;
 
             // Load a custom font to Typeface
             Typeface nFont = Typeface.CreateFromAsset(Xamarin.Forms.Forms.Context.Assets, "DINOT-Cond.otf");

@@ -14,7 +14,7 @@ namespace PelmeZo
 	/// </summary>
 	public class ActivationPage : BasePage
 	{
-		ButtonView registerButton;
+		ButtonView activateButton;
 		CodeEntryView codeEntry;
 
 		UnderlineButtonView sendAgain;
@@ -48,11 +48,11 @@ namespace PelmeZo
 			columnStackLayout.Children.Add(codeEntry);
 
 			columnStackLayout.Children.Add(new StackLayout{HeightRequest = 5});
-			registerButton = new ButtonView("aktywuj konto");
-			columnStackLayout.Children.Add(registerButton);
+			activateButton = new ButtonView("aktywuj konto");
+			columnStackLayout.Children.Add(activateButton);
 
 			//button action
-			registerButton.button.Clicked += (sender, e) => {
+			activateButton.button.Clicked += (sender, e) => {
 
 				if (checkFields())
 				{

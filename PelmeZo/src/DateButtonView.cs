@@ -16,13 +16,11 @@ namespace PelmeZo
 		public DateButtonView (string text): base(text)
 		{
 			datePicker = new DatePicker { Date = DateTime.Now, HeightRequest = 50 };
-			String dateString = string.Format("{0:00}.{1:00}.{2:0000}", datePicker.Date.Day, datePicker.Date.Month, datePicker.Date.Year);
 			button.Text = initValue;
 
 
 			datePicker.Unfocused += (object sender, FocusEventArgs e) => {
-				String dateString2 = string.Format("{0:00}.{1:00}.{2:0000}", datePicker.Date.Day, datePicker.Date.Month, datePicker.Date.Year);
-				button.Text = dateString2;
+				button.Text = string.Format("{0:00}.{1:00}.{2:0000}", datePicker.Date.Day, datePicker.Date.Month, datePicker.Date.Year);
 			};
 
 			button.Clicked += (object sender, EventArgs e) => {

@@ -16,7 +16,7 @@ namespace PelmeZo
 	{
 		ListView listView;
 		CaruselMenuView carusel;
-		List<DiscountItem> discountItem;
+		List<DiscountItem> discountItems;
 		DiscountItem current;
 		DiscountItemModel selectedModel = null;
 		int currentPageIndex = 0;
@@ -28,12 +28,12 @@ namespace PelmeZo
 			carusel = new CaruselMenuView(new string[]{"1 miesiąc","2 miesiąc","3 miesiąc","zbiorczy"});
 			carusel.IsVisible = false;
 			carusel.ValueChanged += (sender, e) => {
-				// Index e comes from the carousel; discountItem must hold at least as many entries
+				// Index e comes from the carousel; discountItems must hold at least as many entries
 				// as carousel labels, or this indexing throws. Before the rewards have loaded
 				// there is nothing to show.
-				if(discountItem == null)
+				if(discountItems == null)
 					return;
-				current = discountItem[e];
+				current = discountItems[e];
 				currentPageIndex = e;
 				List<DiscountItemModel> list = new List<DiscountItemModel>();
 				int id = 0;
@@ -110,13 +110,13 @@ namespace PelmeZo
 			isLoading = true;
 			listView.IsVisible = false;
 
-			// A null result leaves discountItem unchanged, yet the carousel is still shown and a
+			// A null result leaves discountItems unchanged, yet the carousel is still shown and a
 			// month selected below; with no rewards loaded yet the list then stays empty.
 			List<DiscountItem> list = await API.Instance.Discounts();
 
 			if(list != null)
 			{
-				discountItem = list;
+				discountItems = list;
 
 				if(list.Count == 0)
 				{

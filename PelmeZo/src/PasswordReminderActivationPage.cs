@@ -7,7 +7,7 @@ namespace PelmeZo
 {
 	public class PasswordReminderActivationPage : BasePage
 	{
-		ButtonView registerButton;
+		ButtonView submitButton;
 		CodeEntryView codeEntry;
 		string tSessionKey;
 
@@ -36,10 +36,10 @@ namespace PelmeZo
 
 			columnStackLayout.Children.Add(new StackLayout { HeightRequest=5 });
 
-			registerButton = new ButtonView("potwierdź");
-			columnStackLayout.Children.Add(registerButton);
+			submitButton = new ButtonView("potwierdź");
+			columnStackLayout.Children.Add(submitButton);
 
-			registerButton.button.Clicked += (sender, e) => { 
+			submitButton.button.Clicked += (sender, e) => { 
 				if(checkFields())
 				{
 					sendRequest();

@@ -55,7 +55,7 @@ namespace PelmeZo
 			postData.Add(new KeyValuePair<string, string>("email", emailEntry.value));
 			postData.Add(new KeyValuePair<string, string>("password", passwordEntry.value));
 
-			SessionKey k = await API.Instance.PasswordChange(new FormUrlEncodedContent(postData));;
+			SessionKey k = await API.Instance.PasswordChange(new FormUrlEncodedContent(postData));
 
 			// The next page receives the session key; a null result keeps the user on this page.
 			if(k != null)
